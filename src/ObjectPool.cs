@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Nito;
+using Nito.Collections;
 
 /// <summary>
 /// Object pool manager.
