@@ -138,7 +138,7 @@ public class Demo {
       .Select (i => (v[i * 4 + 1].y - v[i * 4].y) / 20f).ToArray ();
   }
 
-  static string played (GameObject go) => string.Join (" ", go.GetComponent<AudioSource> ().played.Select (c => c.name));
+  public static string played (GameObject go) => string.Join (" ", go.GetComponent<AudioSource> ().played.Select (c => c.name));
 
   static void Main () {
     new Demo ().run ();

@@ -103,7 +103,7 @@ public class GameTests {
     Assert.Equal (TweenState.Stopped, size_tween.State);
     Demo.frames (45);
     Assert.Equal (Vector3.zero, board.localScale);
-    Assert.Equal ("popup hide", string.Join (" ", demo.sign.GetComponent<AudioSource> ().played.Select (c => c.name)));
+    Assert.Equal ("popup hide", Demo.played (demo.sign));
   }
 
   // The text starts on the first entry only; the sign ignores leaving while carried and triggers while disabled.
