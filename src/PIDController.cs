@@ -65,6 +65,10 @@ public class PIDController : MonoBehaviour {
     var force = error * this.proportionalGain +
                 this.integrator * this.integralGain +
                 differential * this.differentialGain;
+    // A local error is in the parent's space: turn the force into world space.
+    if (!this.worldCoordinates && this.transform.parent != null) {
+      force = this.transform.parent.TransformVector (force);
+    }
     // Scale magnitude down if too large.
     force = Vector3.ClampMagnitude (force, this.maximumForce);
 

@@ -166,11 +166,13 @@ namespace UnityEngine {
     public Vector3 right => rotation * Vector3.right;
     public Vector3 up => rotation * Vector3.up;
 
-    // Scale is left out of the chain.
+    // Scale is left out of the chain, here and in TransformVector.
     public Vector3 position {
       get => parent == null ? localPosition : parent.position + parent.rotation * localPosition;
       set => localPosition = parent == null ? value : Quaternion.Inverse (parent.rotation) * (value - parent.position);
     }
+
+    public Vector3 TransformVector (Vector3 v) => rotation * v;
 
     public Quaternion rotation {
       get => parent == null ? localRotation : parent.rotation * localRotation;

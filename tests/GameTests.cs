@@ -183,13 +183,14 @@ public class GameTests {
     Assert.Equal (0.01f, billboard.closeCameraDistance);
   }
 
-  // Job 10, in world coordinates and in the parent's.
+  // Job 10, in world coordinates and in those of a turned parent.
   [Theory]
   [InlineData (true)]
   [InlineData (false)]
   public void pid_reaches_its_target (bool world) {
     demo.drone.transform.SetParent (new GameObject ("carrier").transform, true);
     demo.drone.transform.parent.position = new Vector3 (5f, 0f, 0f);
+    demo.drone.transform.parent.rotation = Quaternion.Euler (0f, 90f, 0f);
     demo.pid.worldCoordinates = world;
     demo.pid.targetPosition = new Vector3 (2f, 2f, -4f);
     Demo.frames (250);
