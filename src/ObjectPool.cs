@@ -16,9 +16,8 @@ public class ObjectPool {
   Deque<GameObject> get_or_create_deque (string resource_path) {
     Deque<GameObject> deque;
     if (!free_objects.TryGetValue (resource_path, out deque)) {
-      var new_deque = new Deque<GameObject> ();
-      this.free_objects[resource_path] = new_deque;
-      deque = new_deque;
+      deque = new Deque<GameObject> ();
+      this.free_objects[resource_path] = deque;
       // Slot 0 always holds the loaded prefab; it serves as the template and is never handed out.
       deque.AddToFront (Resources.Load<GameObject> (resource_path));
     }
