@@ -150,17 +150,17 @@ public class Demo {
     var attachpoint = crate.transform.Find ("attachpoint");
 
     press (KeyCode.Space);
-    Console.WriteLine ($" 1. grab: thing {hero.thing.name}, canMove {character.canMove}, carrying {animator.GetInteger ("carrying")}");
+    Console.WriteLine ($"grab: thing {hero.thing.name}, canMove {character.canMove}, carrying {animator.GetInteger ("carrying")}");
     pick_up ();
-    Console.WriteLine ($" 2. pickup: attachpoint under {attachpoint.parent.name} at {attachpoint.localPosition}, kinematic {body.isKinematic}, " +
+    Console.WriteLine ($"pickup: attachpoint under {attachpoint.parent.name} at {attachpoint.localPosition}, kinematic {body.isKinematic}, " +
                        $"collisions {body.detectCollisions}, camera pivot {hero.camera.pivotOffset}, canMove {character.canMove}, sound {played (crate)}");
     press (KeyCode.Space);
-    Console.WriteLine ($" 3. throw: parent {crate.transform.parent?.name ?? "none"}, kinematic {body.isKinematic}, velocity {body.velocity} " +
+    Console.WriteLine ($"throw: parent {crate.transform.parent?.name ?? "none"}, kinematic {body.isKinematic}, velocity {body.velocity} " +
                        $"(5 along forward, 30 deg up), camera pivot {hero.camera.pivotOffset}");
     press (KeyCode.E);
-    Console.WriteLine ($" 4. hearts: playing {player.transform.Find ("heartemitter").GetComponent<ParticleSystem> ().isPlaying}");
+    Console.WriteLine ($"hearts: playing {player.transform.Find ("heartemitter").GetComponent<ParticleSystem> ().isPlaying}");
     player.SendMessage ("ExpressionSmile");
-    Console.WriteLine ($" 5. smile: face offset {player.transform.Find ("model/face").GetComponent<Renderer> ().material.GetTextureOffset ("_MainTex")}");
+    Console.WriteLine ($"smile: face offset {player.transform.Find ("model/face").GetComponent<Renderer> ().material.GetTextureOffset ("_MainTex")}");
 
     var hidden = board.transform.localScale;
     trigger ("OnTriggerEnter");
@@ -172,8 +172,8 @@ public class Demo {
     var shown = board.transform.localScale;
     trigger ("OnTriggerExit");
     frames (50);
-    Console.WriteLine ($" 6. signpost: hidden {hidden}, player enters: midway {midway}, up {shown}, player leaves: {board.transform.localScale}, sounds {played (sign)}");
-    Console.WriteLine ($" 7. fancy text \"Hi,\\nyou!\" 0.74 s in, letter scales {string.Join (" ", letters.Select (s => s.ToString ("F2")))}");
+    Console.WriteLine ($"signpost: hidden {hidden}, player enters: midway {midway}, up {shown}, player leaves: {board.transform.localScale}, sounds {played (sign)}");
+    Console.WriteLine ($"fancy text \"Hi,\\nyou!\" 0.74 s in, letter scales {string.Join (" ", letters.Select (s => s.ToString ("F2")))}");
 
     var hanging = leaf.transform.position;
     var released = Time.time;
@@ -184,7 +184,7 @@ public class Demo {
     frames (45);
     bool awake = leaf.GetComponent<Leaf> ().enabled;
     frames (10);
-    Console.WriteLine ($" 8. leaf: still at {hanging} until {released:F2} s, released: swayed to {fallen} facing {leaf.transform.forward}, " +
+    Console.WriteLine ($"leaf: still at {hanging} until {released:F2} s, released: swayed to {fallen} facing {leaf.transform.forward}, " +
                        $"enabled after 0.9 s of contact {awake}, after 1.1 s {leaf.GetComponent<Leaf> ().enabled}");
 
     var behind = billboard.transform.localScale.x;
@@ -193,21 +193,21 @@ public class Demo {
     frames (2);
     var flipped = billboard.transform.localScale.x;
     frames (30);
-    Console.WriteLine ($" 9. billboard: camera behind: facing {facing}, scale.x {behind:F2}; camera in front: facing {billboard.transform.forward}, " +
+    Console.WriteLine ($"billboard: camera behind: facing {facing}, scale.x {behind:F2}; camera in front: facing {billboard.transform.forward}, " +
                        $"scale.x {flipped:F2}, then {billboard.transform.localScale.x:F2}");
 
     var start = drone.transform.position;
     pid.targetPosition = start + new Vector3 (2f, 1f, 0f);
     frames (250);
-    Console.WriteLine ($"10. pid: from {start} to {pid.targetPosition}, after 5 s at {drone.transform.position}");
+    Console.WriteLine ($"pid: from {start} to {pid.targetPosition}, after 5 s at {drone.transform.position}");
 
     var first = pool.pop (crate_path);
     first.transform.position = new Vector3 (5f, 0f, 5f);
     pool.put_back (crate_path, first);
     bool active = first.activeSelf;
     var second = pool.pop (crate_path);
-    Console.WriteLine ($"11. pool: popped {first.name}, put back (active {active}), popped the same {second == first} at {second.transform.position}");
-    Console.WriteLine ($"12. disable collision: collisions {ragdoll.GetComponent<Rigidbody> ().detectCollisions}, " +
+    Console.WriteLine ($"pool: popped {first.name}, put back (active {active}), popped the same {second == first} at {second.transform.position}");
+    Console.WriteLine ($"disable collision: collisions {ragdoll.GetComponent<Rigidbody> ().detectCollisions}, " +
                        $"removed {ragdoll.GetComponent<DisableCollision> () == null}");
   }
 }

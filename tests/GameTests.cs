@@ -16,7 +16,7 @@ public class GameTests {
 
   bool can_move => demo.player.GetComponent<Character> ().canMove;
 
-  // Job 1, and the reasons a grab is refused.
+  // A grab, and the reasons it is refused.
   [Theory]
   [InlineData ("")]
   [InlineData ("too heavy")]
@@ -39,7 +39,7 @@ public class GameTests {
     Assert.Equal (grabbed ? 1 : 0, demo.animator.GetInteger ("carrying"));
   }
 
-  // Job 2: a repeated PickupEnd does nothing.
+  // A repeated PickupEnd does nothing.
   [Fact]
   public void pickup_end_attaches_the_thing_to_the_bone_once () {
     Demo.press (KeyCode.Space);
@@ -59,7 +59,7 @@ public class GameTests {
     Assert.Same (attachpoint, demo.crate.transform.parent);
   }
 
-  // Job 3, only from a carrying state of the upper layer.
+  // A throw, only from a carrying state of the upper layer.
   [Fact]
   public void throw_from_carrying_states_only () {
     Demo.press (KeyCode.Space);
@@ -90,7 +90,7 @@ public class GameTests {
     Assert.Equal (new Vector2 (-0.25f, 0f), face.material.GetTextureOffset ("_MainTex"));
   }
 
-  // Job 6, and a pop-up cut short by hide stops its tween.
+  // A pop-up cut short by hide stops its tween.
   [Fact]
   public void signpost_pops_up_and_hides () {
     var board = demo.board.transform;
@@ -126,7 +126,7 @@ public class GameTests {
     Assert.Equal (Vector3.one, demo.board.transform.localScale);
   }
 
-  // Job 7: ',' delays the later letters, '!' shows with the letter before it, '\n' is skipped.
+  // ',' delays the later letters, '!' shows with the letter before it, '\n' is skipped.
   [Fact]
   public void fancy_text_letters_appear_one_after_another () {
     // Past the wobble, which plays in the first second.
@@ -136,7 +136,7 @@ public class GameTests {
     Assert.Equal (new[] { 1, 1, 1, 1, 0.7, 0.2, 0.2 }, demo.letter_scales ().Select (s => Math.Round (s, 2)));
   }
 
-  // Job 8: still while hanging; it switches off after sleepTime of contact in all.
+  // Still while hanging; it switches off after sleepTime of contact in all.
   [Fact]
   public void leaf_falls_sways_and_sleeps () {
     var leaf = demo.leaf.transform;
@@ -159,7 +159,7 @@ public class GameTests {
     Assert.False (demo.leaf.GetComponent<Leaf> ().enabled);
   }
 
-  // Job 9: the turn shrinks with distance; a change of side flips the X scale at once.
+  // The turn shrinks with distance; a change of side flips the X scale at once.
   [Fact]
   public void billboard_turns_and_flips () {
     var billboard = demo.billboard.transform;
@@ -183,7 +183,7 @@ public class GameTests {
     Assert.Equal (0.01f, billboard.closeCameraDistance);
   }
 
-  // Job 10, in world coordinates and in those of a turned parent.
+  // In world coordinates and in those of a turned parent.
   [Theory]
   [InlineData (true)]
   [InlineData (false)]
@@ -206,7 +206,7 @@ public class GameTests {
     Assert.Equal (0.2f, demo.drone.GetComponent<Rigidbody> ().velocity.magnitude, 4);
   }
 
-  // Job 11: the prefab kept in slot 0 is never handed out.
+  // The prefab kept in slot 0 is never handed out.
   [Fact]
   public void pool_reuses_what_is_put_back () {
     var first = demo.pool.pop (Demo.crate_path);
